@@ -1,0 +1,9 @@
+using System.ServiceModel;
+
+namespace PackageAdvicesService.Services.Response
+{
+    public class ResponseTemplate<T> : BasicResponse
+    {
+        public T Content;
+    }
+}

@@ -1,0 +1,376 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.ServiceModel;
+using RestSharp;
+using PackageAdvicesService.Services.Response;
+using Infopulse.Common.Logging;
+using System.Configuration;
+using PackageAdvicesService.Entities;
+using PackageAdvicesService.Services.Cash;
+using PackageAdvicesService.Services.Request;
+using PackageAdvicesService.Requests;
+using PackageAdvicesService.Request;
+
+namespace PackageAdvicesService.Services
+{
+    public class PAService : IPAService
+    {
+        private readonly string BaseUrl = ConfigurationManager.AppSettings["PASURL"];
+
+        private static readonly List<IPAServiceCallback> subscribers = new List<IPAServiceCallback>();
+
+        private static string MaskToken(string token)
+        {
+            return string.IsNullOrEmpty(token) ? "<empty>" : "***";
+        }
+
+        private T ExecuteTask<T>(RestRequest request) where T : class
+        {
+            Logger.Log(LogLevel.All, "ExecuteTask started");
+            T resultContainer = null;
+            string rawContent = string.Empty;
+            try
+            {
+                Logger.Log(LogLevel.All, string.Format("BaseUrl: {0}", BaseUrl));
+                RestClient client = new RestClient(BaseUrl);
+                IRestResponse response = client.ExecuteTask(request).Result;
+                if (response.ResponseStatus == ResponseStatus.Completed)
+                {
+                    rawContent = response.Content;
+                    ResponseTemplate<T> content = SimpleJson.DeserializeObject<ResponseTemplate<T>>(response.Content);
+                    if (content.IsOk)
+                    {
+                        resultContainer = content.Content;
+                    }
+                    else
+                    {
+                        content.Errors.ToList().ForEach(error =>
+                        {
+                            Logger.Log(LogLevel.Error, string.Format("Error code: {0}, message: {1}", error.Code, error.Message));
+                        });
+                    }
+                }
+            }
+            catch (Exception exception)
+            {
+                Logger.Log(LogLevel.All, string.Format("Error: {0}", exception.Message));
+                Logger.Log(LogLevel.All, string.Format("Response content: {0}", rawContent));
+            }
+
+            Logger.Log(LogLevel.All, "ExecuteTask ended");
+            return resultContainer;
+        }
+
+        public IEnumerable<PackageAdvicesService.Entities.FindAdviceResult> ShowMsiTableTips(string accessToken, string refreshToken, UserAccountType accountType, string applicationCode, List<string> msiTableNameList)
+        {
+            Logger.Log(LogLevel.All, "Method ShowMsiTableTips started");
+            Logger.Log(LogLevel.All, string.Format("AccessToken: {0}", MaskToken(accessToken)));
+            List<FindAdviceResult> result = null;
+            try
+            {
+                var dataCash = DataCash.Instance();
+                if (!dataCash.MsiTables.Any())
+                {
+                    dataCash.UpdateTables(GetMsiTables(accessToken, refreshToken, accountType));
+                }
+                Dictionary<int, string> tblNames = new Dictionary<int, string>();
+                IEnumerable<int> msiTableIdList = null;
+                if (msiTableNameList.Count != 0)
+                {
+                    msiTableIdList = msiTableNameList.Select(tName =>
+                        {
+                            string key = tName.ToLowerInvariant();
+                            if (dataCash.MsiTables.ContainsKey(key))
+                            {
+                                tblNames.Add(dataCash.MsiTables[key].Id, dataCash.MsiTables[key].Name);
+                                return dataCash.MsiTables[key].Id;
+                            }
+                            return -1;
+                        });
+                }
+                RestRequest request = new RestRequest(ServiceMethods.FindAdvice, Method.POST);
+                FindAdviceRequest content = new FindAdviceRequest()
+                {
+                    AccessToken = accessToken,
+                    RefreshToken = refreshToken,
+                    ApplicationId = -1,
+                    AppUIIdList = new int[0],
+                    MsiTableIdList = msiTableIdList != null ? msiTableIdList.ToArray() : new int[0],
+                    SearchText = string.Empty
+                };
+                request.RequestFormat = DataFormat.Json;
+                request.AddBody(content);
+                var responceContent = ExecuteTask<FindAdviceResponseContent>(request);
+                if (responceContent != null)
+                {
+                    result = responceContent.MsiTableIdAdvices.Keys.Select(tId =>
+                        new FindAdviceResult()
+                        {
+                            Tips = new List<Advice>(responceContent.MsiTableIdAdvices[tId].Select(aId => responceContent.Advices.Where(adv => adv.Id == aId).First())),
+                            HeaderText = tblNames[Int32.Parse(tId)]
+                        }
+                    ).ToList();
+
+                    if (result.Count() != tblNames.Count() || !result.Any())
+                    {
+                        tblNames.ToList().ForEach(tName =>
+                            {
+                                if (!result.Exists(fa => tName.Value.Equals(fa.HeaderText, StringComparison.InvariantCultureIgnoreCase)))
+                                {
+                                    result.Add(new FindAdviceResult() { HeaderText = tName.Value });
+                                }
+                            });
+
+                        if (tblNames.Count() != msiTableNameList.Count())
+                        {
+                            msiTableNameList.ForEach(tName =>
+                                {
+                                    if (!tblNames.Values.Contains(tName))
+                                    {
+                                        result.Add(new FindAdviceResult() { HeaderText = tName });
+                                    }
+                                });
+                        }
+                    }
+                }
+                OnShowTips(result);
+            }
+            catch (Exception exception)
+            {
+                Logger.Log(LogLevel.Error, string.Format("Error: {0}", exception.Message));
+            }
+
+            Logger.Log(LogLevel.All, "Method ShowMsiTableTips ended");
+            return result;
+        }
+
+        public PackageAdvicesService.Entities.FindAdviceResult GetNotModaratedTableTips(string accessToken, string refreshToken, UserAccountType accountType, string applicationCode)
+        {
+            Logger.Log(LogLevel.All, "Method GetNotModaratedTableTips started");
+            Logger.Log(LogLevel.All, string.Format("AccessToken: {0}", MaskToken(accessToken)));
+            FindAdviceResult result = new FindAdviceResult() { HeaderText = "Not moderated tips" };
+            try
+            {
+                RestRequest request = new RestRequest(ServiceMethods.GetNotModeratedTableAdvices, Method.POST);
+                BasicRequest content = new BasicRequest()
+                {
+                    AccessToken = accessToken,
+                    RefreshToken = refreshToken,
+                    ApplicationId = -1
+                };
+                request.RequestFormat = DataFormat.Json;
+                request.AddBody(content);
+                var responceContent = ExecuteTask<GetNotModeratedTableAdvicesResonseContent>(request);
+                if (responceContent != null && responceContent.Advices != null && responceContent.Advices.Any())
+                {
+                    result.Tips = responceContent.Advices.ToList();
+                }
+            }
+            catch (Exception exception)
+            {
+                Logger.Log(LogLevel.Error, string.Format("Error: {0}", exception.Message));
+            }
+
+            Logger.Log(LogLevel.All, "Method GetNotModaratedTableTips ended");
+            return result;
+        }
+
+        public bool SubmitTableAdvice(string accessToken, string refreshToken, UserAccountType accountType, string applicationCode, List<string> msiTableNameList, Advice advice)
+        {
+            Logger.Log(LogLevel.All, "Method SubmitTableAdvice started");
+            Logger.Log(LogLevel.All, string.Format("AccessToken: {0}", MaskToken(accessToken)));
+            try
+            {
+                var dataCash = DataCash.Instance();
+                if (!dataCash.MsiTables.Any())
+                {
+                    dataCash.UpdateTables(GetMsiTables(accessToken, refreshToken, accountType));
+                }
+
+                List<int> msiTableIdList = new List<int>();
+                msiTableNameList.ForEach(tName =>
+                    {
+                        string key = tName.ToLowerInvariant();
+                        if (dataCash.MsiTables.ContainsKey(key))
+                        {
+                            msiTableIdList.Add(dataCash.MsiTables[key].Id);
+                        }
+                    });
+
+                RestRequest request = new RestRequest(ServiceMethods.SubmitAdvice, Method.POST);
+                Services.Request.SubmitAdviceRequest content = new Services.Request.SubmitAdviceRequest()
+                {
+                    AccessToken = accessToken,
+                    RefreshToken = refreshToken,
+                    AppUIIdList = new int[0],
+                    MsiTableIdList = msiTableIdList.ToArray(),
+                    Advice = advice
+                };
+                request.RequestFormat = DataFormat.Json;
+                request.AddBody(content);
+                ExecuteTask<string>(request);
+            }
+            catch (Exception exception)
+            {
+                Logger.Log(LogLevel.Error, string.Format("Error: {0}", exception.Message));
+            }
+
+            Logger.Log(LogLevel.All, "Method SubmitTableAdvice ended");
+            return true;
+        }
+
+        public List<MsiTable> GetMsiTables(string accessToken, string refreshToken, UserAccountType accountType)
+        {
+            Logger.Log(LogLevel.All, "Method GetMsiTables started");
+            Logger.Log(LogLevel.All, string.Format("AccessToken: {0}", MaskToken(accessToken)));
+            List<MsiTable> result = new List<MsiTable>();
+            try
+            {
+                RestRequest request = new RestRequest(ServiceMethods.GetMsiTables, Method.POST);
+                BasicRequest content = new BasicRequest()
+                {
+                    AccessToken = accessToken,
+                    RefreshToken = refreshToken,
+                    ApplicationId = -1
+                };
+                request.RequestFormat = DataFormat.Json;
+                request.AddBody(content);
+                var responceContent = ExecuteTask<GetMsiTablesResponseContent>(request);
+                if (responceContent != null && responceContent.MsiTables != null && responceContent.MsiTables.Any())
+                {
+                    result = responceContent.MsiTables.ToList();
+                }
+            }
+            catch (Exception exception)
+            {
+                Logger.Log(LogLevel.Error, string.Format("Error: {0}", exception.Message));
+            }
+
+            Logger.Log(LogLevel.All, "Method GetMsiTables ended");
+            return result;
+        }
+
+        public Permissions GetUserPermissions(string accessToken, string refreshToken, UserAccountType accountType)
+        {
+            Logger.Log(LogLevel.All, "Method GetUserPermissions started");
+            Logger.Log(LogLevel.All, string.Format("AccessToken: {0}", MaskToken(accessToken)));
+            Permissions result = new Permissions();
+            try
+            {
+                RestRequest request = new RestRequest(ServiceMethods.GetUserPermissions, Method.POST);
+                BasicRequest content = new BasicRequest()
+                {
+                    AccessToken = accessToken,
+                    RefreshToken = refreshToken,
+                    ApplicationId = -1
+                };
+                request.RequestFormat = DataFormat.Json;
+                request.AddBody(content);
+                var responceContent = ExecuteTask<GetUserPermissionsResponseContent>(request);
+                if (responceContent != null && responceContent.Permissions != null)
+                {
+                    result = responceContent.Permissions;
+                }
+            }
+            catch (Exception exception)
+            {
+                Logger.Log(LogLevel.Error, string.Format("Error: {0}", exception.Message));
+            }
+
+            Logger.Log(LogLevel.All, "Method GetUserPermissions ended");
+            return result;
+        }
+
+        private void OnShowTips(IEnumerable<FindAdviceResult> result)
+        {
+            Logger.Log(LogLevel.All, "Method OnShowTips started");
+            Logger.Log(LogLevel.All, string.Format("Subscribers count: {0}", subscribers.Count()));
+            subscribers.ToList().ForEach(callback =>
+                {
+                    if (((ICommunicationObject)callback).State == CommunicationState.Opened)
+                    {
+                        callback.OnShowTips(result);
+                    }
+                    else
+                    {
+                        subscribers.Remove(callback);
+                    }
+                });
+            Logger.Log(LogLevel.All, "Method OnShowTips ended");
+        }
+
+        public bool Subscribe()
+        {
+            Logger.Log(LogLevel.All, "Method Subscribe started");
+            try
+            {
+                IPAServiceCallback callback = OperationContext.Current.GetCallbackChannel<IPAServiceCallback>();
+                ICommunicationObject communicationObject = (ICommunicationObject)callback;
+                communicationObject.Faulted += clientCallbackCommunicationObject_Faulted;
+                communicationObject.Closed += clientCallbackCommunicationObject_Closed;
+                if (!subscribers.Contains(callback))
+                {
+                    subscribers.Add(callback);
+                }
+                return true;
+            }
+            catch (Exception exception)
+            {
+                Logger.Log(LogLevel.Error, string.Format("Error: {0}", exception.Message));
+                return false;
+            }
+            finally
+            {
+                Logger.Log(LogLevel.All, string.Format("Subscribers count: {0}", subscribers.Count()));
+                Logger.Log(LogLevel.All, "Method Subscribe ended");
+            }
+        }
+
+        private void clientCallbackCommunicationObject_Closed(object sender, EventArgs e)
+        {
+            IPAServiceCallback callback = sender as IPAServiceCallback;
+            if (callback != null)
+            {
+                subscribers.Remove(callback);
+            }
+        }
+
+        private void clientCallbackCommunicationObject_Faulted(object sender, EventArgs e)
+        {
+            IPAServiceCallback callback = sender as IPAServiceCallback;
+            if (callback != null)
+            {
+                subscribers.Remove(callback);
+            }
+        }
+
+        public bool Unsubscribe()
+        {
+            Logger.Log(LogLevel.All, "Method Unsubscribe started");
+            try
+            {
+                IPAServiceCallback callback = OperationContext.Current.GetCallbackChannel<IPAServiceCallback>();
+                if (subscribers.Contains(callback))
+                {
+                    subscribers.Remove(callback);
+                }
+                return true;
+            }
+            catch (Exception exception)
+            {
+                Logger.Log(LogLevel.Error, string.Format("Error: {0}", exception.Message));
+                return false;
+            }
+            finally
+            {
+                Logger.Log(LogLevel.All, "Method Unsubscribe ended");
+            }
+        }
+
+        public string Ping(string name)
+        {
+            return name;
+        }
+    }
+}
