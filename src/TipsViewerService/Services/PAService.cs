@@ -34,7 +34,7 @@ namespace PackageAdvicesService.Services
             {
                 Logger.Log(LogLevel.All, string.Format("BaseUrl: {0}", BaseUrl));
                 RestClient client = new RestClient(BaseUrl);
-                IRestResponse response = client.ExecuteTask(request).Result;
+                IRestResponse response = client.ExecuteTaskAsync(request).Result;
                 if (response.ResponseStatus == ResponseStatus.Completed)
                 {
                     rawContent = response.Content;
