@@ -18,7 +18,7 @@ namespace PackageAdvicesService.Services
     {
         private readonly string BaseUrl = ConfigurationManager.AppSettings["PASURL"];
 
-        private static readonly List<IPAServiceCallback> subscribers = new List<IPAServiceCallback>();
+        private static readonly HashSet<IPAServiceCallback> subscribers = new HashSet<IPAServiceCallback>(new SessionComparer());
 
         private static string MaskToken(string token)
         {
@@ -290,7 +290,16 @@ namespace PackageAdvicesService.Services
                 {
                     if (((ICommunicationObject)callback).State == CommunicationState.Opened)
                     {
-                        callback.OnShowTips(result);
+                        try
+                        {
+                            callback.OnShowTips(result);
+                        }
+                        catch (Exception exception)
+                        {
+                            // Under Mono a callback channel stays Opened after its client is gone: the failed push drops it.
+                            Logger.Log(LogLevel.Error, string.Format("Error: {0}", exception.Message));
+                            subscribers.Remove(callback);
+                        }
                     }
                     else
                     {
