@@ -121,17 +121,17 @@ namespace PackageAdvicesService.Services
                                     result.Add(new FindAdviceResult() { HeaderText = tName.Value });
                                 }
                             });
+                    }
 
-                        if (tblNames.Count() != msiTableNameList.Count())
-                        {
-                            msiTableNameList.ForEach(tName =>
+                    if (tblNames.Count() != msiTableNameList.Count())
+                    {
+                        msiTableNameList.ForEach(tName =>
+                            {
+                                if (!tblNames.Values.Contains(tName))
                                 {
-                                    if (!tblNames.Values.Contains(tName))
-                                    {
-                                        result.Add(new FindAdviceResult() { HeaderText = tName });
-                                    }
-                                });
-                        }
+                                    result.Add(new FindAdviceResult() { HeaderText = tName });
+                                }
+                            });
                     }
                 }
                 OnShowTips(result);
