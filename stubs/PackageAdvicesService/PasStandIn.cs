@@ -125,7 +125,7 @@ namespace PackageAdvicesService.StandIn
                 SubmitAdviceRequest submit = JsonConvert.DeserializeObject<SubmitAdviceRequest>(body);
                 submit.Advice.Id = data.Advices.Max(stored => stored.Advice.Id) + 1;
                 data.Advices.Add(new StoredAdvice() { Advice = submit.Advice, MsiTableIds = submit.MsiTableIdList });
-                content = null;
+                content = submit.Advice.Id.ToString();
             }
             else if (method == ServiceMethods.GetNotModeratedTableAdvices)
             {

@@ -102,6 +102,7 @@ namespace PackageAdvicesService.Tests
             IPAService client = Connect(new Subscriber());
             Advice advice = new Advice() { Subject = "Registry keys per component", Description = "One key a component." };
             Assert.True(client.SubmitTableAdvice(Token, null, UserAccountType.Google, "MsiEditor", new List<string>() { "Registry" }, advice));
+            Assert.False(client.SubmitTableAdvice("unknown-token", null, UserAccountType.Google, "MsiEditor", new List<string>() { "Registry" }, advice));
             FindAdviceResult notModerated = client.GetNotModaratedTableTips(Token, null, UserAccountType.Google, "MsiEditor");
             Assert.Equal("Not moderated tips", notModerated.HeaderText);
             Assert.Contains(notModerated.Tips, tip => tip.Subject == advice.Subject && tip.Id > 3);

@@ -180,6 +180,7 @@ namespace PackageAdvicesService.Services
         {
             Logger.Log(LogLevel.All, "Method SubmitTableAdvice started");
             Logger.Log(LogLevel.All, string.Format("AccessToken: {0}", MaskToken(accessToken)));
+            bool result = false;
             try
             {
                 var dataCash = DataCash.Instance();
@@ -209,7 +210,7 @@ namespace PackageAdvicesService.Services
                 };
                 request.RequestFormat = DataFormat.Json;
                 request.AddBody(content);
-                ExecuteTask<string>(request);
+                result = ExecuteTask<string>(request) != null;
             }
             catch (Exception exception)
             {
@@ -217,7 +218,7 @@ namespace PackageAdvicesService.Services
             }
 
             Logger.Log(LogLevel.All, "Method SubmitTableAdvice ended");
-            return true;
+            return result;
         }
 
         public List<MsiTable> GetMsiTables(string accessToken, string refreshToken, UserAccountType accountType)
