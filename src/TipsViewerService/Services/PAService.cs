@@ -287,26 +287,29 @@ namespace PackageAdvicesService.Services
         {
             Logger.Log(LogLevel.All, "Method OnShowTips started");
             Logger.Log(LogLevel.All, string.Format("Subscribers count: {0}", subscribers.Count()));
-            subscribers.ToList().ForEach(callback =>
-                {
-                    if (((ICommunicationObject)callback).State == CommunicationState.Opened)
+            lock (subscribers)
+            {
+                subscribers.ToList().ForEach(callback =>
                     {
-                        try
+                        if (((ICommunicationObject)callback).State == CommunicationState.Opened)
                         {
-                            callback.OnShowTips(result);
+                            try
+                            {
+                                callback.OnShowTips(result);
+                            }
+                            catch (Exception exception)
+                            {
+                                // Under Mono a callback channel stays Opened after its client is gone: the failed push drops it.
+                                Logger.Log(LogLevel.Error, string.Format("Error: {0}", exception.Message));
+                                subscribers.Remove(callback);
+                            }
                         }
-                        catch (Exception exception)
+                        else
                         {
-                            // Under Mono a callback channel stays Opened after its client is gone: the failed push drops it.
-                            Logger.Log(LogLevel.Error, string.Format("Error: {0}", exception.Message));
                             subscribers.Remove(callback);
                         }
-                    }
-                    else
-                    {
-                        subscribers.Remove(callback);
-                    }
-                });
+                    });
+            }
             Logger.Log(LogLevel.All, "Method OnShowTips ended");
         }
 
@@ -319,9 +322,12 @@ namespace PackageAdvicesService.Services
                 ICommunicationObject communicationObject = (ICommunicationObject)callback;
                 communicationObject.Faulted += clientCallbackCommunicationObject_Faulted;
                 communicationObject.Closed += clientCallbackCommunicationObject_Closed;
-                if (!subscribers.Contains(callback))
+                lock (subscribers)
                 {
-                    subscribers.Add(callback);
+                    if (!subscribers.Contains(callback))
+                    {
+                        subscribers.Add(callback);
+                    }
                 }
                 return true;
             }
@@ -342,7 +348,10 @@ namespace PackageAdvicesService.Services
             IPAServiceCallback callback = sender as IPAServiceCallback;
             if (callback != null)
             {
-                subscribers.Remove(callback);
+                lock (subscribers)
+                {
+                    subscribers.Remove(callback);
+                }
             }
         }
 
@@ -351,7 +360,10 @@ namespace PackageAdvicesService.Services
             IPAServiceCallback callback = sender as IPAServiceCallback;
             if (callback != null)
             {
-                subscribers.Remove(callback);
+                lock (subscribers)
+                {
+                    subscribers.Remove(callback);
+                }
             }
         }
 
@@ -361,9 +373,12 @@ namespace PackageAdvicesService.Services
             try
             {
                 IPAServiceCallback callback = OperationContext.Current.GetCallbackChannel<IPAServiceCallback>();
-                if (subscribers.Contains(callback))
+                lock (subscribers)
                 {
-                    subscribers.Remove(callback);
+                    if (subscribers.Contains(callback))
+                    {
+                        subscribers.Remove(callback);
+                    }
                 }
                 return true;
             }
