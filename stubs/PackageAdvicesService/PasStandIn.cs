@@ -129,7 +129,7 @@ namespace PackageAdvicesService.StandIn
             }
             else if (method == ServiceMethods.GetNotModeratedTableAdvices)
             {
-                content = new GetNotModeratedTableAdvicesResonseContent() { Advices = data.Advices.Where(stored => !stored.Moderated).Select(stored => stored.Advice).ToArray() };
+                content = new GetNotModeratedTableAdvicesResponseContent() { Advices = data.Advices.Where(stored => !stored.Moderated).Select(stored => stored.Advice).ToArray() };
             }
             else
             {

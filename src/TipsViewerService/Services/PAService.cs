@@ -161,7 +161,7 @@ namespace PackageAdvicesService.Services
                 };
                 request.RequestFormat = DataFormat.Json;
                 request.AddBody(content);
-                var responceContent = ExecuteTask<GetNotModeratedTableAdvicesResonseContent>(request);
+                var responceContent = ExecuteTask<GetNotModeratedTableAdvicesResponseContent>(request);
                 if (responceContent != null && responceContent.Advices != null && responceContent.Advices.Any())
                 {
                     result.Tips = responceContent.Advices.ToList();

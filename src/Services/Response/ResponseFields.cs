@@ -2,7 +2,7 @@ using System.ServiceModel;
 
 namespace PackageAdvicesService.Services.Response
 {
-    public static class ResponseFilelds
+    public static class ResponseFields
     {
         public static string IsOk = "IsOk";
         public static string ErrorList = "ErrorList";

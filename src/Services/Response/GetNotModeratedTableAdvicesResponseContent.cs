@@ -3,7 +3,7 @@ using PackageAdvicesService.Entities;
 
 namespace PackageAdvicesService.Services.Response
 {
-    public class GetNotModeratedTableAdvicesResonseContent
+    public class GetNotModeratedTableAdvicesResponseContent
     {
         public Advice[] Advices;
     }
