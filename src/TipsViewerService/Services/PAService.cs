@@ -101,13 +101,13 @@ namespace PackageAdvicesService.Services
                 };
                 request.RequestFormat = DataFormat.Json;
                 request.AddBody(content);
-                var responceContent = ExecuteTask<FindAdviceResponseContent>(request);
-                if (responceContent != null)
+                var responseContent = ExecuteTask<FindAdviceResponseContent>(request);
+                if (responseContent != null)
                 {
-                    result = responceContent.MsiTableIdAdvices.Keys.Select(tId =>
+                    result = responseContent.MsiTableIdAdvices.Keys.Select(tId =>
                         new FindAdviceResult()
                         {
-                            Tips = new List<Advice>(responceContent.MsiTableIdAdvices[tId].Select(aId => responceContent.Advices.Where(adv => adv.Id == aId).First())),
+                            Tips = new List<Advice>(responseContent.MsiTableIdAdvices[tId].Select(aId => responseContent.Advices.Where(adv => adv.Id == aId).First())),
                             HeaderText = tblNames[Int32.Parse(tId)]
                         }
                     ).ToList();
@@ -161,10 +161,10 @@ namespace PackageAdvicesService.Services
                 };
                 request.RequestFormat = DataFormat.Json;
                 request.AddBody(content);
-                var responceContent = ExecuteTask<GetNotModeratedTableAdvicesResponseContent>(request);
-                if (responceContent != null && responceContent.Advices != null && responceContent.Advices.Any())
+                var responseContent = ExecuteTask<GetNotModeratedTableAdvicesResponseContent>(request);
+                if (responseContent != null && responseContent.Advices != null && responseContent.Advices.Any())
                 {
-                    result.Tips = responceContent.Advices.ToList();
+                    result.Tips = responseContent.Advices.ToList();
                 }
             }
             catch (Exception exception)
@@ -237,10 +237,10 @@ namespace PackageAdvicesService.Services
                 };
                 request.RequestFormat = DataFormat.Json;
                 request.AddBody(content);
-                var responceContent = ExecuteTask<GetMsiTablesResponseContent>(request);
-                if (responceContent != null && responceContent.MsiTables != null && responceContent.MsiTables.Any())
+                var responseContent = ExecuteTask<GetMsiTablesResponseContent>(request);
+                if (responseContent != null && responseContent.MsiTables != null && responseContent.MsiTables.Any())
                 {
-                    result = responceContent.MsiTables.ToList();
+                    result = responseContent.MsiTables.ToList();
                 }
             }
             catch (Exception exception)
@@ -268,10 +268,10 @@ namespace PackageAdvicesService.Services
                 };
                 request.RequestFormat = DataFormat.Json;
                 request.AddBody(content);
-                var responceContent = ExecuteTask<GetUserPermissionsResponseContent>(request);
-                if (responceContent != null && responceContent.Permissions != null)
+                var responseContent = ExecuteTask<GetUserPermissionsResponseContent>(request);
+                if (responseContent != null && responseContent.Permissions != null)
                 {
-                    result = responceContent.Permissions;
+                    result = responseContent.Permissions;
                 }
             }
             catch (Exception exception)
