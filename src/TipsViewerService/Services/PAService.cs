@@ -69,10 +69,10 @@ namespace PackageAdvicesService.Services
             List<FindAdviceResult> result = null;
             try
             {
-                var dataCash = DataCash.Instance();
-                if (!dataCash.MsiTables.Any())
+                var dataCache = DataCache.Instance();
+                if (!dataCache.MsiTables.Any())
                 {
-                    dataCash.UpdateTables(GetMsiTables(accessToken, refreshToken, accountType));
+                    dataCache.UpdateTables(GetMsiTables(accessToken, refreshToken, accountType));
                 }
                 Dictionary<int, string> tblNames = new Dictionary<int, string>();
                 IEnumerable<int> msiTableIdList = null;
@@ -81,10 +81,10 @@ namespace PackageAdvicesService.Services
                     msiTableIdList = msiTableNameList.Select(tName =>
                         {
                             string key = tName.ToLowerInvariant();
-                            if (dataCash.MsiTables.ContainsKey(key))
+                            if (dataCache.MsiTables.ContainsKey(key))
                             {
-                                tblNames.Add(dataCash.MsiTables[key].Id, dataCash.MsiTables[key].Name);
-                                return dataCash.MsiTables[key].Id;
+                                tblNames.Add(dataCache.MsiTables[key].Id, dataCache.MsiTables[key].Name);
+                                return dataCache.MsiTables[key].Id;
                             }
                             return -1;
                         });
@@ -183,19 +183,19 @@ namespace PackageAdvicesService.Services
             bool result = false;
             try
             {
-                var dataCash = DataCash.Instance();
-                if (!dataCash.MsiTables.Any())
+                var dataCache = DataCache.Instance();
+                if (!dataCache.MsiTables.Any())
                 {
-                    dataCash.UpdateTables(GetMsiTables(accessToken, refreshToken, accountType));
+                    dataCache.UpdateTables(GetMsiTables(accessToken, refreshToken, accountType));
                 }
 
                 List<int> msiTableIdList = new List<int>();
                 msiTableNameList.ForEach(tName =>
                     {
                         string key = tName.ToLowerInvariant();
-                        if (dataCash.MsiTables.ContainsKey(key))
+                        if (dataCache.MsiTables.ContainsKey(key))
                         {
-                            msiTableIdList.Add(dataCash.MsiTables[key].Id);
+                            msiTableIdList.Add(dataCache.MsiTables[key].Id);
                         }
                     });
 

@@ -8,18 +8,18 @@ using PackageAdvicesService.Entities;
 
 namespace PackageAdvicesService.Services.Cash
 {
-    internal class DataCash
+    internal class DataCache
     {
-        private static DataCash instance = null;
+        private static DataCache instance = null;
         private static readonly Dictionary<string, MsiTable> msiTables = new Dictionary<string, MsiTable>();
 
-        private DataCash()
+        private DataCache()
         {
         }
 
-        public static DataCash Instance()
+        public static DataCache Instance()
         {
-            return instance ?? (instance = new DataCash());
+            return instance ?? (instance = new DataCache());
         }
 
         public Dictionary<string, MsiTable> MsiTables
