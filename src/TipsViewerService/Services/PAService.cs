@@ -62,7 +62,7 @@ namespace PackageAdvicesService.Services
             return resultContainer;
         }
 
-        public IEnumerable<PackageAdvicesService.Entities.FindAdviceResult> ShowMsiTableTips(string accessToken, string refreshToken, UserAccountType accountType, string applicationCode, List<string> msiTableNameList)
+        public IEnumerable<FindAdviceResult> ShowMsiTableTips(string accessToken, string refreshToken, UserAccountType accountType, string applicationCode, List<string> msiTableNameList)
         {
             Logger.Log(LogLevel.All, "Method ShowMsiTableTips started");
             Logger.Log(LogLevel.All, string.Format("AccessToken: {0}", MaskToken(accessToken)));
@@ -145,7 +145,7 @@ namespace PackageAdvicesService.Services
             return result;
         }
 
-        public PackageAdvicesService.Entities.FindAdviceResult GetNotModaratedTableTips(string accessToken, string refreshToken, UserAccountType accountType, string applicationCode)
+        public FindAdviceResult GetNotModaratedTableTips(string accessToken, string refreshToken, UserAccountType accountType, string applicationCode)
         {
             Logger.Log(LogLevel.All, "Method GetNotModaratedTableTips started");
             Logger.Log(LogLevel.All, string.Format("AccessToken: {0}", MaskToken(accessToken)));
@@ -200,7 +200,7 @@ namespace PackageAdvicesService.Services
                     });
 
                 RestRequest request = new RestRequest(ServiceMethods.SubmitAdvice, Method.POST);
-                Services.Request.SubmitAdviceRequest content = new Services.Request.SubmitAdviceRequest()
+                SubmitAdviceRequest content = new SubmitAdviceRequest()
                 {
                     AccessToken = accessToken,
                     RefreshToken = refreshToken,
