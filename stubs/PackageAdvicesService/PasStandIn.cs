@@ -73,7 +73,7 @@ namespace PackageAdvicesService.StandIn
                 }
                 if (answer == null)
                 {
-                    context.Response.StatusCode = 404;
+                    context.Response.StatusCode = (int)HttpStatusCode.NotFound;
                 }
                 else
                 {
@@ -93,7 +93,7 @@ namespace PackageAdvicesService.StandIn
             {
                 return new ResponseTemplate<object>()
                 {
-                    Errors = new[] { new ServiceError() { Code = 401, Message = "The access token is not known" } }
+                    Errors = new[] { new ServiceError() { Code = (int)HttpStatusCode.Unauthorized, Message = "The access token is not known" } }
                 };
             }
 
